@@ -107,8 +107,8 @@ namespace DevExpress.ExpressApp.Validation.Mobile {
         }
 
         /// <summary>
-        /// Reuses a known property by name or creates and remembers one; a property is counted once
-        /// per call of the method that collects them.
+        /// Reuses a known property by name or creates and remembers one, and adds the rule to it; a
+        /// property is counted once per call of the method that collects them.
         /// </summary>
         private void AddCurrentProperties(List<ValidationProperty> currentProperties, ValidationRule validationRule, string usedProperty) {
             ValidationProperty currentProperty = validationProperties.FirstOrDefault(p => p.Name == usedProperty);
@@ -117,9 +117,9 @@ namespace DevExpress.ExpressApp.Validation.Mobile {
                     currentProperty = new ValidationProperty(usedProperty);
                     validationProperties.Add(currentProperty);
                 }
-                currentProperty.ValidationRules.Add(validationRule);
                 currentProperties.Add(currentProperty);
             }
+            currentProperty.ValidationRules.Add(validationRule);
         }
 
         private void AddValidationObservables() {
@@ -144,9 +144,7 @@ namespace DevExpress.ExpressApp.Validation.Mobile {
         }
 
         protected virtual IMobileValidationHelper CreateValidationHelper(IValidationGenerator validationGenerator) {
-            // Passes the field set in OnActivated, not the argument, so an override must create
-            // the generator first.
-            return new MobileValidationHelper(jsValidationGenerator);
+            return new MobileValidationHelper(validationGenerator);
         }
     }
 }

@@ -101,6 +101,10 @@ public class ValidationMobileTests {
         Assert.Equal(new[] { "true", "false" }, logicSwitch.Cases.Select(c => c.ValueExpr));
         Assert.Equal("uf_SaveObject", ((LogicFunctionCall)Assert.Single(logicSwitch.Cases[0].Calls)).FunctionName);
         Assert.Equal("uf_Notify", ((LogicFunctionCall)Assert.Single(logicSwitch.Cases[1].Calls)).FunctionName);
+        // A field's second rule is collected too: the required rule after a criteria rule on Name.
+        IRule nameCriteria = new RuleCriteria(typeof(Contact), c => ((Contact)c).Name != "Bob", new[] { "Name" }, "Save", "Not Bob.");
+        method = new Host(ViewEditMode.Edit, nameCriteria, NameRequired()).Method;
+        Assert.Contains("[{ type: 'required', message: 'Name is required.' }]", ((LogicSetValue)method.Logic.Calls[0]).ValueExpr);
     }
 
     [Fact]
