@@ -12,7 +12,6 @@ namespace DevExpress.ExpressApp {
         public Frame Frame { get; set; }
 
         public void Activate() { OnActivated(); }
-        public void Deactivate() { OnDeactivated(); }
         protected virtual void OnActivated() {}
         protected virtual void OnDeactivated() {}
     }
