@@ -85,8 +85,8 @@ namespace DevExpress.ExpressApp.Validation.Mobile {
             }
             List<ValidationProperty> currentProperties = new List<ValidationProperty>();
             // The action's "ValidationContexts" model value selects which rules apply to its save.
-            ContextIdentifiers contextIdifiers = (ContextIdentifiers)action.Model.GetValue<string>("ValidationContexts");
-            foreach(IRule rule in Validator.RuleSet.GetRules(detailView.ObjectTypeInfo.Type, contextIdifiers)) {
+            ContextIdentifiers contextIdentifiers = (ContextIdentifiers)action.Model.GetValue<string>("ValidationContexts");
+            foreach(IRule rule in Validator.RuleSet.GetRules(detailView.ObjectTypeInfo.Type, contextIdentifiers)) {
                 ValidationRule validationRule = ValidationRule.CreateValidationRule(rule);
                 if(validationRule is ValidationRuleCriteria) {
                     // A criteria rule can touch several fields, so it is attached to each field it
