@@ -23,10 +23,10 @@ namespace DevExpress.ExpressApp.Validation.Mobile {
         }
 
         public virtual string GetClientSideRules() {
-            IEnumerable<string> r = from rule in rules where rule is IClientSideRule 
-                                    select ((IClientSideRule)rule).GetClientRule();
+            IEnumerable<string> clientRules = from rule in rules where rule is IClientSideRule 
+                                              select ((IClientSideRule)rule).GetClientRule();
             // Client rule scripts are joined with commas to fill a JavaScript array literal.
-            return string.Join(",", r);
+            return string.Join(",", clientRules);
         }
     }
 }
